@@ -70,18 +70,18 @@ namespace LimitBreaker
                 List<Config.BreakGrid> bonusBreakGrids = CombatSkillDomain.GetBonusBreakGrids(skillId, outlinePageType);
                 List<(byte, byte)> candidatePositions = new List<(byte, byte)>();
                 // Candidates skip a two-cell border on every side.
-                for (byte b = 2; b < plate.Height-2; b += 1)
+                for (byte row = 2; row < plate.Height-2; row += 1)
                 {
-                    for (byte b2 = 2; b2 < plate.Width-2; b2 += 1)
+                    for (byte column = 2; column < plate.Width-2; column += 1)
                     {
-                        if (b % 2 == 0 && b2 == plate.Width - 1)
+                        if (row % 2 == 0 && column == plate.Width - 1)
                         {
                             continue;
                         }
                         // Only empty cells or cells with template 3 are overwritten.
-                        if (plate.Grids[(int)b][(int)b2] == null || plate.Grids[(int)b][(int)b2].TemplateId == 3)
+                        if (plate.Grids[(int)row][(int)column] == null || plate.Grids[(int)row][(int)column].TemplateId == 3)
                         {
-                            candidatePositions.Add((b, b2));
+                            candidatePositions.Add((row, column));
                         }
                     }
                 }
@@ -134,13 +134,13 @@ namespace LimitBreaker
             // Works without MoreBlock. Its three-cell margin leaves tiles in the ring two cells
             // from the edge unchanged.
             if(!LimitBreaker.ShowBlock) return;
-            byte b3 = 3;
-            for (byte b4 = b3; b4 < plate.Height-b3; b4 += 1)
+            byte margin = 3;
+            for (byte row = margin; row < plate.Height-margin; row += 1)
             {
-                for (byte b5 = b3; b5 < plate.Width-b3; b5 += 1)
+                for (byte column = margin; column < plate.Width-margin; column += 1)
                 {
-                    if(plate.Grids[(int)b4][(int)b5] != null && plate.Grids[(int)b4][(int)b5].TemplateId == 2){
-                        plate.Grids[(int)b4][(int)b5].State = 0;
+                    if(plate.Grids[(int)row][(int)column] != null && plate.Grids[(int)row][(int)column].TemplateId == 2){
+                        plate.Grids[(int)row][(int)column].State = 0;
                     }
                 }
             }
