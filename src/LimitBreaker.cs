@@ -79,7 +79,7 @@ namespace LimitBreaker
                             continue;
                         }
                         // Only empty cells or cells with template 3 are overwritten.
-                        if (plate.Grids[(int)row][(int)column] == null || plate.Grids[(int)row][(int)column].TemplateId == 3)
+                        if (plate.Grids[row][column] == null || plate.Grids[row][column].TemplateId == 3)
                         {
                             candidatePositions.Add((row, column));
                         }
@@ -96,9 +96,9 @@ namespace LimitBreaker
                         // Next's upper bound is exclusive, so the spread is -15 to 15; with a fix
                         // of 10 the rate lands between -5 and 25.
                         sbyte successRate = (sbyte)(context.Random.Next(-15, 16) + plate.BonusGridSuccessRatePercentageFix);
-                        SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid((sbyte)2, successRate, gridState);
+                        SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid(2, successRate, gridState);
                         skillBreakPlateGrid.BonusType = breakGrid.BonusType;
-                        plate.Grids[(int)pos.Item1][(int)pos.Item2] = skillBreakPlateGrid;
+                        plate.Grids[pos.Item1][pos.Item2] = skillBreakPlateGrid;
                         // Removing the used position keeps two bonus tiles from landing on the
                         // same cell, across both passes.
                         candidatePositions.RemoveAt(index);
@@ -119,9 +119,9 @@ namespace LimitBreaker
                             int index = context.Random.Next(candidatePositions.Count);
                             (byte, byte) pos = candidatePositions[index];
                             sbyte gridState = 0;
-                            SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid((sbyte)2, (sbyte)0, gridState);
+                            SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid(2, 0, gridState);
                             skillBreakPlateGrid.BonusType = breakGrid.BonusType;
-                            plate.Grids[(int)pos.Item1][(int)pos.Item2] = skillBreakPlateGrid;
+                            plate.Grids[pos.Item1][pos.Item2] = skillBreakPlateGrid;
                             candidatePositions.RemoveAt(index);
                         }
                         if (candidatePositions.Count == 0)
@@ -139,8 +139,8 @@ namespace LimitBreaker
             {
                 for (byte column = margin; column < plate.Width-margin; column += 1)
                 {
-                    if(plate.Grids[(int)row][(int)column] != null && plate.Grids[(int)row][(int)column].TemplateId == 2){
-                        plate.Grids[(int)row][(int)column].State = 0;
+                    if(plate.Grids[row][column] != null && plate.Grids[row][column].TemplateId == 2){
+                        plate.Grids[row][column].State = 0;
                     }
                 }
             }
