@@ -92,11 +92,10 @@ namespace LimitBreaker
                     {
                         int index = context.Random.Next(candidatePositions.Count);
                         (byte, byte) pos = candidatePositions[index];
-                        sbyte gridState = 0;
                         // Next's upper bound is exclusive, so the spread is -15 to 15; with a fix
                         // of 10 the rate lands between -5 and 25.
                         sbyte successRate = (sbyte)(context.Random.Next(-15, 16) + plate.BonusGridSuccessRatePercentageFix);
-                        SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid(2, successRate, gridState);
+                        SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid(2, successRate, 0);
                         skillBreakPlateGrid.BonusType = breakGrid.BonusType;
                         plate.Grids[pos.Item1][pos.Item2] = skillBreakPlateGrid;
                         // Removing the used position keeps two bonus tiles from landing on the
@@ -118,8 +117,7 @@ namespace LimitBreaker
                         {
                             int index = context.Random.Next(candidatePositions.Count);
                             (byte, byte) pos = candidatePositions[index];
-                            sbyte gridState = 0;
-                            SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid(2, 0, gridState);
+                            SkillBreakPlateGrid skillBreakPlateGrid = new SkillBreakPlateGrid(2, 0, 0);
                             skillBreakPlateGrid.BonusType = breakGrid.BonusType;
                             plate.Grids[pos.Item1][pos.Item2] = skillBreakPlateGrid;
                             candidatePositions.RemoveAt(index);
